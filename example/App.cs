@@ -21,13 +21,20 @@ public class App : IDisposable
     public readonly BackendServer Server;
     public readonly List<string> ServerLog = new List<string>();
     readonly Dictionary<string, GameObject> assets = new Dictionary<string, GameObject>();
+    readonly string prefsFile;
 
-    /// <summary>Starts the back end, points requests at it and loads the first scene; beforeStart may change the scene before its first frame.</summary>
+    /// <summary>Starts the back end, points requests at it and launches the app; beforeStart may change the scene before its first frame.</summary>
     public App(string prefsFile, Action beforeStart = null)
+    {
+        Server = new BackendServer(line => { lock (ServerLog) ServerLog.Add(line); Console.WriteLine(line); });
+        this.prefsFile = prefsFile;
+        Launch(beforeStart);
+    }
+
+    void Launch(Action beforeStart)
     {
         Engine.Reset();
         Engine.PrefsFile = prefsFile;
-        Server = new BackendServer(line => { lock (ServerLog) ServerLog.Add(line); Console.WriteLine(line); });
         Engine.ServerBase = Server.Address;
         foreach (string scene in SceneNames) Engine.AddScene(scene, () => Build(scene));
         Engine.LoadFirstScene();
@@ -168,8 +175,10 @@ public class App : IDisposable
 
     static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 
-    /// <summary>Runs one typed command and gives back what it prints.</summary>
-    public string Run(string line)
+    /// <summary>Runs typed commands, one a line, and gives back what they print.</summary>
+    public string Run(params string[] lines) => string.Concat(lines.Select(Run));
+
+    string Run(string line)
     {
         string[] words = line.Trim().Split(new[] { ' ' }, 3);
         string rest = words.Length > 2 ? words[2] : null;
@@ -209,12 +218,17 @@ public class App : IDisposable
                 return "";
             case "wait":
                 break;
+            case "restart":
+                // The app closes, writing its preferences as the player does, and opens again; the back end runs on.
+                PlayerPrefs.Save();
+                Launch(null);
+                return "";
             case "show":
                 return Show();
             case "prefs":
-                return string.Join("\n", Engine.Prefs.Select(pref => pref.Key + " = " + pref.Value));
+                return string.Concat(Engine.Prefs.Select(pref => pref.Key + " = " + pref.Value + "\n"));
             default:
-                return "Commands: type, press, tap, key, touch, pointer, gallery, wait, show, prefs, quit";
+                return "Commands: type, press, tap, key, touch, pointer, gallery, wait, restart, show, prefs, quit";
         }
         Engine.RunUntilIdle();
         return "";

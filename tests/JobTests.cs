@@ -10,7 +10,136 @@ using Xunit;
 
 public class JobTests
 {
-    static App Start(Action beforeStart = null) => new App(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs.json"), beforeStart);
+    static string NewPrefs() => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs.json");
+    static App Start(Action beforeStart = null) => new App(NewPrefs(), beforeStart);
+    static bool Shown(string name) => App.Find(name).activeInHierarchy;
+    static string Text(string name) => App.Find(name).GetComponent<TMPro.TMP_Text>()?.text ?? App.Find(name).GetComponent<TMPro.TMP_InputField>().text;
+    static int Buttons(string list) => App.Find(list).transform.childCount;
+    static string Code(App app) => app.ServerLog.Last(line => line.StartsWith("SMS to")).Split(' ').Last();
+
+    static App SignedIn()
+    {
+        App app = Start();
+        app.Run("type Username teacher", "type Password blackboard42", "press SigninManager startProLogin");
+        return app;
+    }
+
+    static void DemoSignUp(App app, string number)
+    {
+        app.Run("type PhoneNumber " + number, "press OTPManager StartDemoRegister");
+        app.Run("type SecurityCode " + Code(app), "press OTPManager StartDemoVerify");
+    }
+
+    [Fact]
+    public void Job1_ProSignInSavesTokenAndLoadsCatalogue()
+    {
+        using (App app = Start())
+        {
+            app.Run("type Username teacher", "type Password chalk", "press SigninManager startProLogin");
+            Assert.Equal("Wrong Username or Password", Text("ErrorText"));
+            app.Run("type Password blackboard42", "press SigninManager startProLogin");
+            Assert.NotEmpty(Engine.Prefs["savedtoken"]);
+            Assert.Equal((false, false, true), (Shown("ProLoginUI"), Shown("WaterMark"), Shown("RecordButton")));
+            Assert.Equal(3, Buttons("StandardList"));
+            app.Server.Dispose();
+            app.Run("press SigninManager startProLogin");
+            Assert.Equal("No Internet Connection", Text("ErrorText"));
+        }
+    }
+
+    [Fact]
+    public void Job2_SavedTokenUnlocksOnlyWhileTheServerKnowsIt()
+    {
+        string prefs = NewPrefs();
+        File.WriteAllText(prefs, "{\"savedtoken\":\"from an old install\"}");
+        using (App app = new App(prefs))
+        {
+            Assert.False(Engine.Prefs.ContainsKey("savedtoken"));
+            Assert.True(Shown("ProLoginUI"));
+            app.Run("type Username teacher", "type Password blackboard42", "press SigninManager startProLogin", "restart");
+            Assert.Equal((false, 3), (Shown("ProLoginUI"), Buttons("StandardList")));
+        }
+        using (App app = new App(prefs))
+        {
+            Assert.Equal((true, true), (Shown("ProLoginUI"), Shown("ProLoggedOutUI")));
+        }
+    }
+
+    [Fact]
+    public void Job3_LogoutEndsTheSessionAndReloadsToLogin()
+    {
+        using (App app = SignedIn())
+        {
+            string token = Engine.Prefs["savedtoken"];
+            app.Run("press SigninManager StartLogout");
+            Assert.False(Engine.Prefs.ContainsKey("savedtoken"));
+            Assert.Equal((true, 0), (Shown("ProLoginUI"), Buttons("StandardList")));
+            PlayerPrefs.SetString("savedtoken", token);
+            app.Run("press SigninManager backPressed");
+            Assert.True(Shown("ProLoggedOutUI"));
+        }
+    }
+
+    [Fact]
+    public void Job4_LoginManagerSignsInAndChecksItsToken()
+    {
+        using (App app = Start())
+        {
+            app.Run("press SceneSwitcher devMode", "type Username teacher", "type Password chalk", "press LoginManager StartLogin");
+            Assert.Equal(("Wrong username or password", true), (Text("ErrorText"), Shown("ProLoginUI")));
+            app.Run("type Password blackboard42", "press LoginManager StartLogin");
+            Assert.Equal((false, 3), (Shown("ProLoginUI"), Buttons("StandardList")));
+            app.Run("press SceneSwitcher devMode");
+            Assert.Equal(3, Buttons("StandardList"));
+            PlayerPrefs.SetString("savedtoken", "ended");
+            app.Run("press LoginManager AuthenticationCheck");
+            Assert.True(Shown("ProLoginUI"));
+        }
+    }
+
+    [Fact]
+    public void Job5_PhoneCodeLoginSavesTokenAndLoadsCatalogue()
+    {
+        using (App app = Start())
+        {
+            app.Run("press SceneSwitcher devMode", "type PhoneNumber 9876543210", "press LoginManager StartOTP");
+            Assert.True(Shown("VerifyUI"));
+            app.Run("type DemoName Asha", "type SecurityCode " + Code(app), "press LoginManager EnterOTP");
+            Assert.Equal((false, 3), (Shown("VerifyUI"), Buttons("StandardList")));
+            Assert.NotEmpty(Engine.Prefs["savedtoken"]);
+        }
+    }
+
+    [Fact]
+    public void Job6_DemoSignUpDefaultsTo91AndTurnsWatermarkOn()
+    {
+        using (App app = Start())
+        {
+            app.Run("type PhoneNumber 12", "press OTPManager StartDemoRegister");
+            Assert.Equal(("+91", "Invalid Phone Number"), (Text("PhoneCode"), Text("DemoError")));
+            app.Run("type PhoneNumber 9876543210", "press OTPManager StartDemoRegister");
+            string code = Code(app);
+            app.Run("type SecurityCode " + (code == "000000" ? "111111" : "000000"), "press OTPManager StartDemoVerify");
+            Assert.Equal("Incorrect OTP or Wrong Info", Text("DemoError"));
+            app.Run("type SecurityCode " + code, "press OTPManager StartDemoVerify");
+            Assert.Equal("yes", Engine.Prefs["DemoMode"]);
+            Assert.Equal((false, true, false, 1), (Shown("VerifyUI"), Shown("WaterMark"), Shown("RecordButton"), Buttons("StandardList")));
+        }
+    }
+
+    [Fact]
+    public void Job7_TrialCheckAtStartLoadsDemoOrShowsTrialOver()
+    {
+        using (App app = Start())
+        {
+            DemoSignUp(app, "9876543210");
+            app.Run("restart");
+            Assert.Equal((false, true, 1), (Shown("ProLoginUI"), Shown("WaterMark"), Buttons("StandardList")));
+            DemoSignUp(app, "9800000001");
+            app.Run("restart");
+            Assert.Equal((true, "no"), (Shown("TrialOverUI"), Engine.Prefs["DemoMode"]));
+        }
+    }
 
     [Fact]
     public void Job25_GridPlacesTenCellsInFourColumnsAndGrows()

@@ -229,8 +229,8 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] current) => touches = current.ToList();
         public static void SetPointer(Vector3 position) => Input.mousePosition = position;
 
-        /// <summary>Whether a coroutine, a scene load or a deferred call is still to run.</summary>
-        public static bool Busy => coroutines.Count > 0 || sceneToLoad >= 0 || nextFrame.Count > 0;
+        /// <summary>Whether a coroutine, a scene load, a deferred call or a Start is still to run.</summary>
+        public static bool Busy => coroutines.Count > 0 || sceneToLoad >= 0 || nextFrame.Count > 0 || Find<MonoBehaviour>().Any(b => b.enabled && !b.started);
 
         /// <summary>Runs frames until nothing is pending, for at most the given time.</summary>
         public static void RunUntilIdle(double seconds = 20)
