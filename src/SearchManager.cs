@@ -54,7 +54,7 @@ public class SearchManager : MonoBehaviour
         {
             resultCounter = 0;
             searchData = search.text;
-            // Spaces are stripped and case folded on both the keyword and topic names, so "Solar
+            // Spaces are stripped and case folded on the keyword, topic and model names, so "Solar
             // System" matches "solarsystem".
             spaceRemovedData = searchData.Replace(" ", "");
             keyword = spaceRemovedData.ToLower();
@@ -91,9 +91,8 @@ public class SearchManager : MonoBehaviour
 
                             for (z = 0; z < StandardManager.Instance.SchoolData.Standard[v].Subject[x].topics[y].Model.Length; z++)
                             {
-                                // Model names are compared as stored, without lowering or removing
-                                // spaces, so case must match the folded keyword.
-                                if (StandardManager.Instance.SchoolData.Standard[v].Subject[x].topics[y].Model[z].Contains(keyword))
+                                // Model names are folded like topic names: lower case, spaces removed.
+                                if (StandardManager.Instance.SchoolData.Standard[v].Subject[x].topics[y].Model[z].ToLower().Replace(" ", "").Contains(keyword))
                                 {
                                     Debug.Log(keyword + " is found in " + StandardManager.Instance.SchoolData.Standard[v].ID + " Standard, " + StandardManager.Instance.SchoolData.Standard[v].Subject[x].SubName + " Subject, " + StandardManager.Instance.SchoolData.Standard[v].Subject[x].topics[y].TName + " Topic");
                                     searchClass[resultCounter] = v;
