@@ -85,7 +85,7 @@ public class App : IDisposable
         Transform topicsList = Ui("TopicsList", topics).transform;
         GameObject modelList = Ui("ModelList", models, typeof(FlexibleGridLayout), typeof(ResponsiveGrid));
         ((RectTransform)modelList.transform).sizeDelta = new Vector2(860, 0);
-        Set(modelList.GetComponent<FlexibleGridLayout>(), "fitType", FlexibleGridLayout.FitType.FixedColumns, "cellSize", new Vector2(200, 200), "spacing", new Vector2(20, 20));
+        Set(modelList.GetComponent<FlexibleGridLayout>(), "fitType", FlexibleGridLayout.FitType.FixedColumns, "columns", 3, "cellSize", new Vector2(200, 200), "spacing", new Vector2(20, 20));
 
         TextMeshProUGUI news = Text("NewContent", canvas);
         news.text = "No news yet";

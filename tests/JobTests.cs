@@ -15,6 +15,9 @@ public class JobTests
     static bool Shown(string name) => App.Find(name).activeInHierarchy;
     static string Text(string name) => App.Find(name).GetComponent<TMPro.TMP_Text>()?.text ?? App.Find(name).GetComponent<TMPro.TMP_InputField>().text;
     static int Buttons(string list) => App.Find(list).transform.childCount;
+    static string Labels(string list) => string.Join(",", Enumerable.Range(0, Buttons(list)).Select(i => App.Find(list).transform.GetChild(i).GetComponentInChildren<TMPro.TMP_Text>().text));
+    static string Thumbs(string list) => string.Join(",", Enumerable.Range(0, Buttons(list)).Select(i => App.Find(list).transform.GetChild(i).GetComponent<UnityEngine.UI.Image>().sprite.name));
+    static GameObject Spawned => UnityEngine.Object.FindObjectOfType<NonARPlacement>().spawnedObject;
     static string Code(App app) => app.ServerLog.Last(line => line.StartsWith("SMS to")).Split(' ').Last();
 
     static App SignedIn()
@@ -154,6 +157,117 @@ public class JobTests
             Assert.Equal((3, 4), (layout.rows, layout.columns));
             Assert.Equal(3 * 200 + 2 * 20, ((RectTransform)grid).sizeDelta.y);
             Assert.Equal(new Vector2(220 + 100, -(440 + 100)), ((RectTransform)grid.GetChild(9)).anchoredPosition);
+        }
+    }
+
+    [Fact]
+    public void Job8_CatalogueGivesOneGradeButtonPerStandard()
+    {
+        using (SignedIn())
+            Assert.Equal("Class 6,Class 7,Class 8", Labels("StandardList"));
+    }
+
+    [Fact]
+    public void Job9_BrowseBuildsListsAndBackClearsThem()
+    {
+        using (App app = SignedIn())
+        {
+            app.Run("tap StandardList 1", "tap SubjectList 1");
+            Assert.Equal(("Biology,Physics", "Light,Solar System", true), (Labels("SubjectList"), Labels("TopicsList"), Shown("TopicsPanel")));
+            app.Run("press MenuManager TopicsPanelBackButtonClicked");
+            Assert.Equal((0, true), (Buttons("TopicsList"), Shown("SubjectPanel")));
+            app.Run("press MenuManager SubjectPanelBackButtonClicked");
+            Assert.Equal((0, true), (Buttons("SubjectList"), Shown("StandardPanel")));
+            app.Run("press MenuManager StandardPanelBackButtonClicked");
+            Assert.Equal((0, false), (Buttons("StandardList"), Shown("StandardPanel")));
+        }
+    }
+
+    [Fact]
+    public void Job10_ModelOpensWithThumbnailsAndBackReleasesIt()
+    {
+        using (App app = SignedIn())
+        {
+            app.Run("tap StandardList 1", "tap SubjectList 0", "tap TopicsList 0");
+            Assert.Equal(("Human Heart,Lungs", true, ScreenOrientation.Landscape), (Thumbs("ModelList"), Shown("ModelPanel"), Screen.orientation));
+            app.Run("tap ModelList 1");
+            Assert.Equal(("Lungs(Clone)", true), (Spawned.name, Shown("ModelUpdatePanel")));
+            GameObject model = Spawned;
+            app.Run("press MenuManager ModelPanelBackButtonClicked");
+            Assert.Equal((ScreenOrientation.Portrait, 0, false, true), (Screen.orientation, Buttons("ModelList"), (bool)model, Shown("TopicsPanel")));
+        }
+    }
+
+    [Fact]
+    public void Job11_SearchFindsTopicsByTopicAndModelName()
+    {
+        using (App app = SignedIn())
+        {
+            app.Run("type Search Compass", "press SearchManager Search");
+            Assert.Equal("Magnets,Maps", Labels("TopicsList"));
+            app.Run("type Search Human Heart", "key Return");
+            Assert.Equal("Human Body", Labels("TopicsList"));
+            app.Run("tap TopicsList 0", "tap ModelList 0");
+            Assert.Equal("Human Heart(Clone)", Spawned.name);
+            app.Run("press SearchManager TopicPanelBackButtonClicked", "type Search", "press SearchManager Search");
+            Assert.Equal((0, true), (Buttons("ModelList"), Engine.Log.Contains("String is empty")));
+            app.Run("press SearchManager TopicsPanelBackButtonClicked");
+            Assert.Equal((0, false), (Buttons("TopicsList"), App.Find("TopicsPanel").activeSelf));
+        }
+    }
+
+    [Fact]
+    public void Job12_QuickOpenSpawnsTheSecondEntryAtEachLevel()
+    {
+        using (App app = SignedIn())
+        {
+            app.Run("press SelectModel spawnObject");
+            Assert.Equal("Solar System Model(Clone)", Spawned.name);
+        }
+    }
+
+    [Fact]
+    public void Job13_ModelControlsMoveScaleTurnAndTrack()
+    {
+        using (App app = SignedIn())
+        {
+            app.Run("press SelectModel spawnObject", "press NonARPlacement HeightUp", "press NonARPlacement HeightUp", "press NonARPlacement HeightDown",
+                "press NonARPlacement ScaleUp", "press NonARPlacement ScaleDown", "press NonARPlacement rotateNow", "press NonARPlacement rotateNow",
+                "press NonARPlacement rotateOther", "press NonARPlacement rotateUp", "press NonARPlacement rotateUp", "press NonARPlacement rotateDown",
+                "press NonARPlacement LandscapeToggle");
+            Assert.Equal((new Vector3(0, 0.1f, 0.1f), new Vector3(0.96f, 0.96f, 0.96f), new Vector3(10, 10, 0)), (Spawned.transform.position, Spawned.transform.localScale, Spawned.transform.eulerAngles));
+            Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+            foreach (string interaction in new[] { "Scale Up", "Scale Down", "Rotate Clockwise", "Rotate Anticlockwise", "Rotate Up", "Rotate Down" })
+                Assert.Contains(Engine.Log, line => line.StartsWith("Mixpanel: Model Interacted") && line.Contains($"\"Interaction\":\"{interaction}\""));
+            app.Run("press NonARPlacement LandscapeToggle");
+            Assert.Equal(ScreenOrientation.Landscape, Screen.orientation);
+        }
+    }
+
+    [Fact]
+    public void Job14_ModelSpawnKeepsOneModelAtItsPosition()
+    {
+        using (App app = Start())
+        {
+            app.Run("press ModelSpawn SpawnObject Block");
+            GameObject block = GameObject.Find("Block(Clone)");
+            block.transform.position = new Vector3(1, 2, 3);
+            app.Run("press ModelSpawn SpawnObject Ball", "press ModelSpawn ScaleUp", "press ModelSpawn rotateNow");
+            GameObject ball = GameObject.Find("Ball(Clone)");
+            Assert.Equal((false, new Vector3(1, 2, 3), new Vector3(1.2f, 1.2f, 1.2f), 10f), ((bool)block, ball.transform.position, ball.transform.localScale, ball.transform.eulerAngles.y));
+            app.Run("press ModelSpawn destroySpawns");
+            Assert.False(ball);
+        }
+    }
+
+    [Fact]
+    public void Job15_ScaleManagerScalesAndTurnsItsObject()
+    {
+        using (App app = Start())
+        {
+            app.Run("press ScaleManager ScaleUp", "press ScaleManager ScaleDown", "press ScaleManager rotateNow", "press ScaleManager rotateNow", "press ScaleManager rotateOther");
+            Transform model = App.Find("Model").transform;
+            Assert.Equal((new Vector3(0.96f, 0.96f, 0.96f), new Vector3(0, 10, 0)), (model.localScale, model.eulerAngles));
         }
     }
 }

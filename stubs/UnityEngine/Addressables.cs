@@ -61,9 +61,11 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     public enum AsyncOperationStatus { None, Succeeded, Failed }
 
-    /// <summary>Done when made: a coroutine that yields it goes on at once.</summary>
+    /// <summary>Loaded when made, but a coroutine that yields it goes on a frame later, as after a real load.</summary>
     public class AsyncOperationHandle<T> : IEnumerator
     {
+        bool waited;
+
         internal AsyncOperationHandle(T result, string failure = null)
         {
             Result = result;
@@ -77,7 +79,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public T WaitForCompletion() => Result;
 
         object IEnumerator.Current => null;
-        bool IEnumerator.MoveNext() => false;
+        bool IEnumerator.MoveNext() => !waited && (waited = true);
         void IEnumerator.Reset() { }
     }
 }

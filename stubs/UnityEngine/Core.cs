@@ -259,12 +259,13 @@ namespace UnityEngine
                 Send(behaviour, Messages(behaviour).update);
             foreach (Coroutine coroutine in running) Step(coroutine);
             foreach (UI.LayoutGroup layout in Find<UI.LayoutGroup>().Where(l => l.enabled))
-            {
-                layout.CalculateLayoutInputHorizontal();
-                layout.SetLayoutHorizontal();
-                layout.CalculateLayoutInputVertical();
-                layout.SetLayoutVertical();
-            }
+                Guard(() =>
+                {
+                    layout.CalculateLayoutInputHorizontal();
+                    layout.SetLayoutHorizontal();
+                    layout.CalculateLayoutInputVertical();
+                    layout.SetLayoutVertical();
+                });
             keysDown.Clear();
             foreach (Object obj in destroyQueue.ToList())
             {
