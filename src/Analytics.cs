@@ -42,7 +42,7 @@ public class Analytics : MonoBehaviour
 
     public void AnnotationStop()
     {
-        Debug.Log("AnnotationStart");
+        Debug.Log("AnnotationStop");
         mixpanel.Mixpanel.Track("Annotation Stopped");
 
     }
