@@ -24,21 +24,22 @@ public class App : IDisposable
     readonly string prefsFile;
 
     /// <summary>Starts the back end, points requests at it and launches the app; beforeStart may change the scene before its first frame.</summary>
-    public App(string prefsFile, Action beforeStart = null)
+    public App(string prefsFile, Action<App> beforeStart = null)
     {
         Server = new BackendServer(line => { lock (ServerLog) ServerLog.Add(line); Console.WriteLine(line); });
         this.prefsFile = prefsFile;
+        Engine.Log.Clear();
         Launch(beforeStart);
     }
 
-    void Launch(Action beforeStart)
+    void Launch(Action<App> beforeStart)
     {
         Engine.Reset();
         Engine.PrefsFile = prefsFile;
         Engine.ServerBase = Server.Address;
         foreach (string scene in SceneNames) Engine.AddScene(scene, () => Build(scene));
         Engine.LoadFirstScene();
-        beforeStart?.Invoke();
+        beforeStart?.Invoke(this);
         Engine.RunUntilIdle();
     }
 
@@ -168,10 +169,11 @@ public class App : IDisposable
         return component;
     }
 
-    /// <summary>An object of the live scene by name or by path from a root, shown or hidden.</summary>
-    public static GameObject Find(string nameOrPath) =>
-        Engine.SceneObjects().FirstOrDefault(go => go.name == nameOrPath || PathOf(go) == nameOrPath)
-        ?? throw new ArgumentException("No object " + nameOrPath);
+    /// <summary>An object of the live scene, shown or hidden, by name, by path from a root, or by a script it holds.</summary>
+    public static GameObject Find(string name) =>
+        Engine.SceneObjects().FirstOrDefault(go => go.name == name || PathOf(go) == name)
+        ?? Engine.SceneObjects().FirstOrDefault(go => go.GetComponents<Component>().Any(c => c.GetType().Name == name))
+        ?? throw new ArgumentException("No object " + name);
 
     static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 
@@ -189,7 +191,7 @@ public class App : IDisposable
                 return "";
             case "press":
                 GameObject target = Find(words[1]);
-                (Component component, MethodInfo method) = target.GetComponents<Component>().Select(c => (c, c.GetType().GetMethod(words[2].Split(' ')[0])))
+                (Component component, MethodInfo method) = target.GetComponents<MonoBehaviour>().Select(c => ((Component)c, c.GetType().GetMethod(words[2].Split(' ')[0])))
                     .FirstOrDefault(found => found.Item2 != null);
                 if (method == null) throw new ArgumentException("No method " + words[2] + " on " + words[1]);
                 string argument = words[2].Contains(' ') ? words[2].Split(new[] { ' ' }, 2)[1] : null;

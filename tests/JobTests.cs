@@ -4,6 +4,8 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,12 +13,12 @@ using Xunit;
 public class JobTests
 {
     static string NewPrefs() => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs.json");
-    static App Start(Action beforeStart = null) => new App(NewPrefs(), beforeStart);
+    static App Start(Action<App> beforeStart = null) => new App(NewPrefs(), beforeStart);
     static bool Shown(string name) => App.Find(name).activeInHierarchy;
     static string Text(string name) => App.Find(name).GetComponent<TMPro.TMP_Text>()?.text ?? App.Find(name).GetComponent<TMPro.TMP_InputField>().text;
     static int Buttons(string list) => App.Find(list).transform.childCount;
     static string Labels(string list) => string.Join(",", Enumerable.Range(0, Buttons(list)).Select(i => App.Find(list).transform.GetChild(i).GetComponentInChildren<TMPro.TMP_Text>().text));
-    static string Thumbs(string list) => string.Join(",", Enumerable.Range(0, Buttons(list)).Select(i => App.Find(list).transform.GetChild(i).GetComponent<UnityEngine.UI.Image>().sprite.name));
+    static string Thumbs(string list) => string.Join(",", Enumerable.Range(0, Buttons(list)).Select(i => App.Find(list).transform.GetChild(i).GetComponent<Image>().sprite.name));
     static GameObject Spawned => UnityEngine.Object.FindObjectOfType<NonARPlacement>().spawnedObject;
     static string Code(App app) => app.ServerLog.Last(line => line.StartsWith("SMS to")).Split(' ').Last();
 
@@ -268,6 +270,155 @@ public class JobTests
             app.Run("press ScaleManager ScaleUp", "press ScaleManager ScaleDown", "press ScaleManager rotateNow", "press ScaleManager rotateNow", "press ScaleManager rotateOther");
             Transform model = App.Find("Model").transform;
             Assert.Equal((new Vector3(0.96f, 0.96f, 0.96f), new Vector3(0, 10, 0)), (model.localScale, model.eulerAngles));
+        }
+    }
+
+    [Fact]
+    public void Job16_OneFingerDragTurnsAndPointerIsFollowed()
+    {
+        using (App app = Start())
+        {
+            app.Run("touch began 100 500", "touch moved 130 500", "touch moved 100 500 moved 300 500", "pointer 960 540");
+            Assert.Equal(330, App.Find("Model").transform.eulerAngles.y, 3);
+            Assert.Equal(new Vector3(0, 1, -9), App.Find("Pointer").transform.position);
+        }
+    }
+
+    [Fact]
+    public void Job17_CameraFlipsSetsBoardsAndStopsBeforeSceneLoad()
+    {
+        using (App app = Start())
+        {
+            Assert.IsType<WebCamTexture>(App.Find("CamFrame").GetComponent<RawImage>().texture);
+            app.Run("press CameraManager flipCam");
+            Assert.Equal(new Vector3(-1, 1, 1), App.Find("CamFrame").transform.localScale);
+            app.Run("press CameraManager flipCam", "press CameraManager greenBoard");
+            Assert.Equal((Vector3.one, (Color)new Color32(0, 100, 40, 255)), (App.Find("CamFrame").transform.localScale, Camera.main.backgroundColor));
+            app.Run("press CameraManager blackBoard");
+            Assert.Equal(new Color(0, 0, 0), Camera.main.backgroundColor);
+            Engine.Log.Clear();
+            app.Run("press SceneSwitcher homeScene");
+            Assert.Equal(new[] { "off", "on" }, Engine.Log.Where(line => line.StartsWith("WebCamTexture")).Select(line => line.Split(' ').Last()));
+        }
+    }
+
+    [Fact]
+    public void Job18_PickedImageIsShownCappedAndFailuresAreLogged()
+    {
+        using (App app = Start())
+        {
+            Assert.True(Shown("WinImageButton"));
+            app.Run("gallery " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "picture.png"), "press LoadImage PickImage 512",
+                "press LoadImage imgScaleUp", "press LoadImage imgScaleUp", "press LoadImage imgScaleDown", "press LoadImage rotateImg");
+            Texture2D texture = App.Find("CustomImage").GetComponent<Image>().sprite.texture;
+            Assert.Equal((512, 341, new Vector3(1.2f, 1.2f, 1.2f), 90f), (texture.width, texture.height, App.Find("WindowsImage").transform.localScale, App.Find("CustomImage").transform.eulerAngles.z));
+            app.Run("gallery none", "press LoadImage PickImage 512");
+            Assert.Equal("Image path: ", Text("ImageLog"));
+            app.Run("gallery " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tests.dll"), "press LoadImage PickImage 512");
+            Assert.StartsWith(" \nCouldn't load texture from", Text("ImageLog"));
+        }
+    }
+
+    [Fact]
+    public void Job19_RecordingStartsAndStops()
+    {
+        using (App app = Start())
+        {
+            app.Run("press RecordUI StartRecording", "press RecordUI SaveRecording");
+            Assert.Equal(new[] { "Recorder: recording started", "Recorder: recording stopped" }, Engine.Log.Where(line => line.StartsWith("Recorder")));
+        }
+    }
+
+    [Fact]
+    public void Job20_AnalyticsButtonsLogAndTrackAndEscapeQuits()
+    {
+        using (App app = Start())
+        {
+            foreach (var (method, line, tracked) in new[] { ("RecordStart", "Recording Started", "Recording Started"), ("RecordStop", "Recording Stopped", "Recording Stopped"),
+                ("AnnotationStart", "AnnotationStart", "Annotation Started"), ("AnnotationStop", "AnnotationStop", "Annotation Stopped"),
+                ("CustomContent", "Custom Content", "Custom Content"), ("CameraFlip", "Camera Flipped", "Camera Flipped"),
+                ("ZoomIn", "Custom ZoomIn", "Custom ZoomIn"), ("ZoomOut", "Custom ZoomOut", "Custom ZoomOut"), ("Rotate", "Custom Rotate", "Custom Rotate") })
+            {
+                Engine.Log.Clear();
+                app.Run("press Analytics " + method);
+                Assert.Equal((line, "Mixpanel: " + tracked), (Engine.Log[0], Engine.Log[1].Substring(0, Engine.Log[1].IndexOf(" {"))));
+            }
+            app.Run("key Escape");
+            Assert.True(Engine.QuitRequested);
+            Assert.StartsWith("Mixpanel: App Closed", Engine.Log.Last());
+        }
+    }
+
+    [Fact]
+    public void Job21_SceneButtonsLoadTheirScenesAndSetOrientation()
+    {
+        using (App app = Start())
+        {
+            foreach (var (method, scene, orientation) in new[] { ("customImgScene", "CustomImageWindows", ScreenOrientation.Landscape),
+                ("demoScene", "NonARSceneDemo", ScreenOrientation.Portrait), ("devMode", "NonARSceneDev", ScreenOrientation.Portrait), ("homeScene", "NonARScene", ScreenOrientation.Portrait) })
+            {
+                app.Run("press SceneSwitcher landscapeMode", "press SceneSwitcher " + method);
+                Assert.Equal((scene, orientation), (SceneManager.GetActiveScene().name, Screen.orientation));
+            }
+            app.Run("press SceneSwitcher terms", "press SceneSwitcher buylicense", "press SetOrient ShiftLandscape");
+            Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+            Assert.Equal(new[] { "https://terms.example/", "https://forms.example/buy-license" }, Engine.Log.Where(line => line.StartsWith("Application: open")).Select(line => line.Split(' ').Last()));
+            app.Run("press SetOrient ShiftPortrait");
+            Assert.Equal(ScreenOrientation.Portrait, Screen.orientation);
+        }
+    }
+
+    [Fact]
+    public void Job22_OnlyTheDevPasswordReloadsTheScene()
+    {
+        using (App app = Start())
+        {
+            app.Run("press DevMode devPanelOpen", "type DevPassword guess", "press DevMode devButtonClick");
+            Assert.True(Shown("DevPanel"));
+            app.Run("type DevPassword DEV_MODE_PASSWORD", "press DevMode devButtonClick");
+            Assert.Equal((false, ""), (Shown("DevPanel"), Text("DevPassword")));
+        }
+    }
+
+    [Fact]
+    public void Job23_VersionBelowCompulsoryShowsUpdatePanel()
+    {
+        using (Start())
+            Assert.False(Shown("UpdatePanelWindows"));
+        using (App app = Start(_ => UnityEngine.Object.FindObjectOfType<VersionCheck>().currentAppVersion = 9))
+        {
+            Assert.Equal((true, false), (Shown("UpdatePanelWindows"), Shown("VersionError")));
+            app.Run("press VersionCheck ForceUpdateWindows", "press VersionCheck ForceUpdate", "press VersionCheck ForceUpdateAndroid");
+            Assert.Equal(new[] { "https://app.example/downloads/", "https://app.example/downloads/", "https://play.google.com/store/apps/details" },
+                Engine.Log.Where(line => line.StartsWith("Application: open")).Select(line => line.Split(' ').Last().Split('?')[0]));
+        }
+    }
+
+    [Fact]
+    public void Job24_NewContentShowsServerTextAndWithoutServerVersionErrorShows()
+    {
+        using (Start())
+            Assert.Equal("New this week: Human Heart and Solar System Model", Text("NewContent"));
+        using (Start(app => app.Server.Dispose()))
+            Assert.Equal(("No news yet", true), (Text("NewContent"), Shown("VersionError")));
+    }
+
+    [Fact]
+    public void Job25_CanvasTogglesSpinnerTurnsAndHitTestFindsUi()
+    {
+        using (App app = Start())
+        {
+            app.Run("press HideCanvas HideUI");
+            Assert.False(Shown("Canvas"));
+            app.Run("press HideCanvas HideUI");
+            App.Find("LoadingPanel").SetActive(true);
+            for (int i = 0; i < 10; i++) Engine.Frame();
+            Assert.Equal(40, App.Find("LoadingCircle").transform.eulerAngles.z, 2);
+            App.Find("RecordButton").SetActive(true);
+            app.Run("pointer 10 10");
+            Assert.Equal((true, false), (new Vector2(1800, 100).IsPointOverUIObject(), new Vector2(500, 500).IsPointOverUIObject()));
+            app.Run("pointer 1800 100");
+            Assert.False(new Vector2(1800, 100).IsPointOverUIObject());
         }
     }
 }
