@@ -41,7 +41,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => other is Object obj ? this == obj : !this && other == null;
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
     }
 
     public sealed class GameObject : Object
@@ -64,8 +63,6 @@ namespace UnityEngine
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value) => active = value;
-
-        public T AddComponent<T>() where T : Component, new() => (T)Add(new T());
 
         internal Component Add(Component component)
         {
