@@ -18,7 +18,7 @@ namespace Backend
     public class BackendServer : IDisposable
     {
         /// <summary>How long a demo trial runs from the first registration of its number.</summary>
-        public static readonly TimeSpan TrialLength = TimeSpan.FromDays(7);
+        static readonly TimeSpan TrialLength = TimeSpan.FromDays(7);
 
         class Account { public string kind, name, number; }
         class PendingCode { public string number, code; }

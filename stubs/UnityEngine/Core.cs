@@ -209,6 +209,8 @@ namespace UnityEngine
             activeScene = sceneToLoad = -1;
             QuitRequested = false;
             PlayerPrefs.data = null;
+            Screen.orientation = ScreenOrientation.Portrait;
+            Input.mousePosition = default;
         }
 
         /// <summary>Registers a scene in build order; build makes its objects.</summary>
