@@ -201,6 +201,17 @@ public class JobTests
     }
 
     [Fact]
+    public void Job10_ModelMissingFromAddressablesKeepsTheLoadingPanel()
+    {
+        using (App app = SignedIn())
+        {
+            app.Run("tap StandardList 2", "tap SubjectList 0", "tap TopicsList 1");
+            Assert.Equal((false, true), (Shown("ModelPanel"), Shown("LoadingPanel")));
+            Assert.Contains("Model download failed: Invalid key: Diamond", Engine.Log);
+        }
+    }
+
+    [Fact]
     public void Job11_SearchFindsTopicsByTopicAndModelName()
     {
         using (App app = SignedIn())
