@@ -190,11 +190,11 @@ public class App : IDisposable
                 Find(words[1]).GetComponent<TMP_InputField>().text = rest ?? "";
                 return "";
             case "press":
-                GameObject target = Find(words[1]);
-                (Component component, MethodInfo method) = target.GetComponents<MonoBehaviour>().Select(c => ((Component)c, c.GetType().GetMethod(words[2].Split(' ')[0])))
+                string[] call = (rest ?? "").Split(new[] { ' ' }, 2);
+                string argument = call.Length > 1 ? call[1] : null;
+                (Component component, MethodInfo method) = Find(words[1]).GetComponents<MonoBehaviour>().Select(c => ((Component)c, c.GetType().GetMethod(call[0])))
                     .FirstOrDefault(found => found.Item2 != null);
-                if (method == null) throw new ArgumentException("No method " + words[2] + " on " + words[1]);
-                string argument = words[2].Contains(' ') ? words[2].Split(new[] { ' ' }, 2)[1] : null;
+                if (method == null) throw new ArgumentException("No method " + call[0] + " on " + words[1]);
                 object[] arguments = method.GetParameters().Select(p => Argument(p.ParameterType, argument)).ToArray();
                 Engine.Guard(() => method.Invoke(component, arguments));
                 break;

@@ -157,18 +157,15 @@ namespace Backend
             return token;
         }
 
-        static string RandomHex()
-        {
-            var bytes = new byte[20];
-            using (var random = RandomNumberGenerator.Create()) random.GetBytes(bytes);
-            return string.Concat(bytes.Select(b => b.ToString("x2")));
-        }
+        static string RandomHex() => string.Concat(RandomBytes(20).Select(b => b.ToString("x2")));
 
-        static string RandomNumber(int digits)
+        static string RandomNumber(int digits) => string.Concat(RandomBytes(digits).Select(b => (b % 10).ToString()));
+
+        static byte[] RandomBytes(int count)
         {
-            var bytes = new byte[digits];
+            var bytes = new byte[count];
             using (var random = RandomNumberGenerator.Create()) random.GetBytes(bytes);
-            return string.Concat(bytes.Select(b => (b % 10).ToString()));
+            return bytes;
         }
 
         static string Json(object value) => JsonConvert.SerializeObject(value);

@@ -152,11 +152,14 @@ namespace UnityEngine
             get => parentTransform;
             set
             {
-                (parentTransform == null ? Engine.roots : parentTransform.children).Remove(this);
+                Detach();
                 parentTransform = value;
                 (value == null ? Engine.roots : value.children).Add(this);
             }
         }
+
+        /// <summary>Out of its parent's children, or out of the scene's roots.</summary>
+        internal void Detach() => (parentTransform == null ? Engine.roots : parentTransform.children).Remove(this);
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
@@ -222,7 +225,7 @@ namespace UnityEngine
         public static void LoadFirstScene() { sceneToLoad = 0; LoadPendingScene(); }
 
         /// <summary>An asset, such as a prefab: kept out of the live scene.</summary>
-        public static GameObject Asset(GameObject go) { go.transform.parent = null; roots.Remove(go.transform); return go; }
+        public static GameObject Asset(GameObject go) { go.transform.Detach(); go.transform.parentTransform = null; return go; }
 
         public static void PressKey(KeyCode key) => keysDown.Add(key);
         public static void SetTouches(params Touch[] current) => touches = current.ToList();
@@ -235,11 +238,13 @@ namespace UnityEngine
         public static void RunUntilIdle(double seconds = 20)
         {
             DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            bool busy;
             do
             {
                 Frame();
-                if (Busy) System.Threading.Thread.Sleep(1);
-            } while (Busy && DateTime.UtcNow < end);
+                busy = Busy;
+                if (busy) System.Threading.Thread.Sleep(1);
+            } while (busy && DateTime.UtcNow < end);
         }
 
         public static void Frame()
@@ -287,8 +292,7 @@ namespace UnityEngine
         static void Kill(GameObject go)
         {
             foreach (Transform child in go.transform.children.ToList()) Kill(child.gameObject);
-            if (go.transform.parent == null) roots.Remove(go.transform);
-            else go.transform.parent.children.Remove(go.transform);
+            go.transform.Detach();
             go.destroyed = true;
             foreach (Component component in go.components) component.destroyed = true;
             coroutines.RemoveAll(c => ReferenceEquals(c.owner.gameObject, go));
