@@ -213,6 +213,7 @@ namespace UnityEngine
             QuitRequested = false;
             PlayerPrefs.data = null;
             Screen.orientation = ScreenOrientation.Portrait;
+            Screen.autorotateToPortrait = Screen.autorotateToPortraitUpsideDown = true;
             Input.mousePosition = default;
         }
 

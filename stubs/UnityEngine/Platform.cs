@@ -10,7 +10,8 @@ namespace UnityEngine
 {
     public enum KeyCode { Return, Escape }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, Landscape }
+    // Landscape is the engine's old name for LandscapeLeft; AutoRotation turns with the device.
+    public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
 
     public struct Touch
     {
@@ -51,6 +52,8 @@ namespace UnityEngine
     public static class Screen
     {
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
+        /// <summary>Which sides AutoRotation may turn to; the device never turns here.</summary>
+        public static bool autorotateToPortrait = true, autorotateToPortraitUpsideDown = true;
     }
 
     public static class SystemInfo
