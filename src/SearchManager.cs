@@ -69,7 +69,7 @@ public class SearchManager : MonoBehaviour
                 {
                     for (x = 0; x < StandardManager.Instance.SchoolData.Standard[v].Subject.Length; x++)
                     {
-                        for (y = 0; y < StandardManager.Instance.SchoolData.Standard[v].Subject[x].topics.Length; y++)
+                        for (y = 0; y < StandardManager.Instance.SchoolData.Standard[v].Subject[x].topics.Length && resultCounter < limit; y++)
                         {
 
                             if (StandardManager.Instance.SchoolData.Standard[v].Subject[x].topics[y].TName.ToLower().Replace(" ", "").Contains(keyword))
@@ -82,8 +82,9 @@ public class SearchManager : MonoBehaviour
                                 searchTopic[resultCounter] = y;
                                 resultCounter++;
 
-                                // The break only leaves the topic loop; outer loops keep running.
-                                if (resultCounter > limit)
+                                // At the limit the break leaves this loop; the topic loop's condition stops
+                                // the search in every later subject.
+                                if (resultCounter >= limit)
                                     break;
                                 else
                                     continue;
@@ -101,7 +102,7 @@ public class SearchManager : MonoBehaviour
                                     searchModel[resultCounter] = z;
                                     resultCounter++;
 
-                                    if (resultCounter > limit)
+                                    if (resultCounter >= limit)
                                         break;
                                 }
                             }

@@ -226,6 +226,10 @@ public class JobTests
             Assert.Equal((0, true), (Buttons("ModelList"), Engine.Log.Contains("String is empty")));
             app.Run("press SearchManager TopicsPanelBackButtonClicked");
             Assert.Equal((0, false), (Buttons("TopicsList"), App.Find("TopicsPanel").activeSelf));
+            Topic[] lessons = Enumerable.Repeat(new Topic { TName = "Lesson", Model = new string[0] }, 2500).ToArray();
+            StandardManager.Instance.SchoolData.Standard[0].Subject = Enumerable.Repeat(new SubjectsList { SubName = "Revision", topics = lessons }, 3).ToArray();
+            app.Run("type Search lesson", "press SearchManager Search");
+            Assert.Equal(5000, Buttons("TopicsList"));
         }
     }
 
