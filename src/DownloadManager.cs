@@ -8,14 +8,16 @@ public class DownloadManager : MonoBehaviour
 {
         
     private string url;
+    // Static, so the choice outlives the scene reload that SetDev starts.
+    private static string devUrl;
 
     /// <summary>
-    /// The scene reload restarts every script in it; LoadDataFromServer picks its URL again on each
-    /// call.
+    /// The scene reload restarts every script in it; LoadDataFromServer then uses the dev URL in
+    /// place of the pro catalogue URL.
     /// </summary>
     public void SetDev()
     {
-        url = "https://content-server.example/api/models-config/curriculum/DEV";
+        devUrl = "https://content-server.example/api/models-config/curriculum/DEV";
         UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
     }
 
@@ -26,7 +28,7 @@ public class DownloadManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Chooses the catalogue URL from the DemoMode preference ("yes" means demo), sends the stored
+    /// Chooses the catalogue URL from DemoMode ("yes" means demo) and SetDev, sends the stored
     /// token, and passes the parsed School to StandardManager. Network and HTTP errors are only
     /// logged.
     /// </summary>
@@ -34,7 +36,7 @@ public class DownloadManager : MonoBehaviour
     {
         if (PlayerPrefs.GetString("DemoMode") != "yes")
         {
-            url = "https://content-server.example/api/models-config";
+            url = devUrl ?? "https://content-server.example/api/models-config";
         }
         else
         {

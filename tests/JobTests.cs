@@ -392,7 +392,11 @@ public class JobTests
             Assert.True(Shown("DevPanel"));
             app.Run("type DevPassword DEV_MODE_PASSWORD", "press DevMode devButtonClick");
             Assert.Equal((false, ""), (Shown("DevPanel"), Text("DevPassword")));
+            app.Run("type Username teacher", "type Password blackboard42", "press SigninManager startProLogin");
+            Assert.Contains("server: GET /api/models-config/curriculum/DEV -> 200", app.ServerLog);
         }
+        // Dev mode lasts as long as the app's process; the next test is a new start.
+        typeof(DownloadManager).GetField("devUrl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     [Fact]
