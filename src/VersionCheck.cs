@@ -32,7 +32,7 @@ public class VersionCheck : MonoBehaviour
             // The last segment of the server path is used only to label the error log.
             string[] pages = versionServer.Split('/');
             int page = pages.Length - 1;
-            if (webRequest.isNetworkError)
+            if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 Debug.Log(pages[page] + ": Error: " + webRequest.error);
                 errorUI.SetActive(true);

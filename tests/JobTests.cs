@@ -420,6 +420,8 @@ public class JobTests
             Assert.Equal("New this week: Human Heart and Solar System Model", Text("NewContent"));
         using (Start(app => app.Server.Dispose()))
             Assert.Equal(("No news yet", true), (Text("NewContent"), Shown("VersionError")));
+        using (Start(app => UnityEngine.Object.FindObjectOfType<VersionCheck>().versionServer = app.Server.Address + "/versions"))
+            Assert.True(Shown("VersionError"));
     }
 
     [Fact]
