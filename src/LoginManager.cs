@@ -271,7 +271,7 @@ public class LoginManager : MonoBehaviour
                     StartCoroutine(FindObjectOfType<DownloadManager>().LoadDataFromServer());
                 }
                 otpUI.SetActive(false);
-                
+                loginUI.SetActive(false);
             }
         }
     }

@@ -110,7 +110,7 @@ public class JobTests
             app.Run("press SceneSwitcher devMode", "type PhoneNumber 9876543210", "press LoginManager StartOTP");
             Assert.True(Shown("VerifyUI"));
             app.Run("type DemoName Asha", "type SecurityCode " + Code(app), "press LoginManager EnterOTP");
-            Assert.Equal((false, 3), (Shown("VerifyUI"), Buttons("StandardList")));
+            Assert.Equal((false, false, 3), (Shown("VerifyUI"), Shown("ProLoginUI"), Buttons("StandardList")));
             Assert.NotEmpty(Engine.Prefs["savedtoken"]);
         }
     }
