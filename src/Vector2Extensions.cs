@@ -8,14 +8,14 @@ using UnityEngine.UI;
 public static class Vector2Extensions
 {
     /// <summary>
-    /// Returns false whenever the pointer is already over UI. Otherwise it returns true only if a
-    /// UI raycast at pos hits something.
+    /// Returns true whenever the pointer is already over UI. Otherwise it returns true only if a UI
+    /// raycast at pos hits something.
     /// </summary>
     public static bool IsPointOverUIObject(this Vector2 pos)
     {
         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
         {
-            return false;
+            return true;
         }
 
 

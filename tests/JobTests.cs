@@ -439,7 +439,7 @@ public class JobTests
             app.Run("pointer 10 10");
             Assert.Equal((true, false), (new Vector2(1800, 100).IsPointOverUIObject(), new Vector2(500, 500).IsPointOverUIObject()));
             app.Run("pointer 1800 100");
-            Assert.False(new Vector2(1800, 100).IsPointOverUIObject());
+            Assert.True(new Vector2(500, 500).IsPointOverUIObject());
         }
     }
 }
