@@ -78,7 +78,7 @@ public class NonARPlacement : MonoBehaviour
 
     public void LandscapeToggle()
     {
-        // Toggles between fixed LandscapeLeft and auto-rotating Landscape.
+        // Toggles between fixed LandscapeLeft and auto-rotation between the two landscape sides.
         landscapeShift = !landscapeShift;
         if (landscapeShift)
         {
@@ -86,7 +86,8 @@ public class NonARPlacement : MonoBehaviour
         }
         else
         {
-            Screen.orientation = ScreenOrientation.Landscape;
+            Screen.autorotateToPortrait = Screen.autorotateToPortraitUpsideDown = false;
+            Screen.orientation = ScreenOrientation.AutoRotation;
             }
     }
 }

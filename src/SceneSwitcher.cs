@@ -67,11 +67,12 @@ public class SceneSwitcher : MonoBehaviour
     }
 
     /// <summary>
-    /// Landscape allows either landscape side through auto-rotation.
+    /// Auto-rotation kept to the two landscape sides.
     /// </summary>
     public void landscapeMode()
     {
-        Screen.orientation = ScreenOrientation.Landscape;
+        Screen.autorotateToPortrait = Screen.autorotateToPortraitUpsideDown = false;
+        Screen.orientation = ScreenOrientation.AutoRotation;
 
     }
     public void portraitMode()

@@ -257,7 +257,7 @@ public class JobTests
             foreach (string interaction in new[] { "Scale Up", "Scale Down", "Rotate Clockwise", "Rotate Anticlockwise", "Rotate Up", "Rotate Down" })
                 Assert.Contains(Engine.Log, line => line.StartsWith("Mixpanel: Model Interacted") && line.Contains($"\"Interaction\":\"{interaction}\""));
             app.Run("press NonARPlacement LandscapeToggle");
-            Assert.Equal(ScreenOrientation.Landscape, Screen.orientation);
+            Assert.Equal((ScreenOrientation.AutoRotation, false), (Screen.orientation, Screen.autorotateToPortrait));
         }
     }
 
@@ -369,7 +369,7 @@ public class JobTests
     {
         using (App app = Start())
         {
-            foreach (var (method, scene, orientation) in new[] { ("customImgScene", "CustomImageWindows", ScreenOrientation.Landscape),
+            foreach (var (method, scene, orientation) in new[] { ("customImgScene", "CustomImageWindows", ScreenOrientation.AutoRotation),
                 ("demoScene", "NonARSceneDemo", ScreenOrientation.Portrait), ("devMode", "NonARSceneDev", ScreenOrientation.Portrait), ("homeScene", "NonARScene", ScreenOrientation.Portrait) })
             {
                 app.Run("press SceneSwitcher landscapeMode", "press SceneSwitcher " + method);
