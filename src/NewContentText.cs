@@ -28,6 +28,7 @@ public class NewContentText : MonoBehaviour
         {
             contentText.text = www.downloadHandler.text;
         }
+        www.Dispose();
     }
 
 
