@@ -172,7 +172,7 @@ public class OTPManager : MonoBehaviour
                     StartCoroutine(FindObjectOfType<DownloadManager>().LoadDataFromServer());
                 }
                 VerifyUI.SetActive(false);
-               
+                ProLoginUI.SetActive(false);
                 waterMark.SetActive(true);
                 recordButton.SetActive(false);
             }

@@ -128,7 +128,7 @@ public class JobTests
             Assert.Equal("Incorrect OTP or Wrong Info", Text("DemoError"));
             app.Run("type SecurityCode " + code, "press OTPManager StartDemoVerify");
             Assert.Equal("yes", Engine.Prefs["DemoMode"]);
-            Assert.Equal((false, true, false, 1), (Shown("VerifyUI"), Shown("WaterMark"), Shown("RecordButton"), Buttons("StandardList")));
+            Assert.Equal((false, false, true, false, 1), (Shown("VerifyUI"), Shown("ProLoginUI"), Shown("WaterMark"), Shown("RecordButton"), Buttons("StandardList")));
         }
     }
 
