@@ -131,12 +131,12 @@ public class SearchManager : MonoBehaviour
                 // Copy of i so each listener captures its own index rather than the final loop
                 // value.
                 var IdVal = i;
-                var temp = Instantiate(TopicsButtonPrefab);
-                temp.transform.parent = TopicsScrollView;
-                temp.transform.localScale = new Vector3(1, 1, 1);
+                var newButton = Instantiate(TopicsButtonPrefab);
+                newButton.transform.parent = TopicsScrollView;
+                newButton.transform.localScale = new Vector3(1, 1, 1);
                 // Only the topic name is shown, even for hits found through a model name.
-                temp.transform.GetComponentInChildren<TMP_Text>().text = StandardManager.Instance.SchoolData.Standard[searchClass[i]].Subject[searchSubject[i]].topics[searchTopic[i]].TName;
-                temp.gameObject.GetComponent<Button>().onClick.AddListener(() =>
+                newButton.transform.GetComponentInChildren<TMP_Text>().text = StandardManager.Instance.SchoolData.Standard[searchClass[i]].Subject[searchSubject[i]].topics[searchTopic[i]].TName;
+                newButton.gameObject.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     Instance.TopicButtonClicked(IdVal);
                 });
@@ -191,11 +191,11 @@ public class SearchManager : MonoBehaviour
         for (int i = 0; i < StandardManager.Instance.SchoolData.Standard[searchClass[selectedTopic]].Subject[searchSubject[selectedTopic]].topics[searchTopic[selectedTopic]].Model.Length; i++)
         {
             var IdVal = i;
-            var temp = Instantiate(ModelButtonPrefab);
-            temp.transform.parent = ModelScrollView;
-            temp.transform.localScale = new Vector3(1, 1, 1);
+            var newButton = Instantiate(ModelButtonPrefab);
+            newButton.transform.parent = ModelScrollView;
+            newButton.transform.localScale = new Vector3(1, 1, 1);
 
-            temp.gameObject.GetComponent<Button>().onClick.AddListener(() =>
+            newButton.gameObject.GetComponent<Button>().onClick.AddListener(() =>
             {
                 Instance.ModelButtonClicked(IdVal);
             });
