@@ -59,8 +59,8 @@ public class FlexibleGridLayout : LayoutGroup
         float parentHeight = rectTransform.rect.height;
 
         // Width left after spacing and padding, split evenly among columns.
-        float cellWidth = (parentWidth / (float)columns) - (spacing.x / (float)columns) * (columns - 1) - (padding.left / (float)columns) - (padding.right / (float)columns);
-        float cellHeight = (parentHeight / (float)rows) - (spacing.y / (float)rows) * (rows - 1) - (padding.top/ (float)rows) - (padding.bottom/ (float)rows);
+        float cellWidth = (parentWidth / columns) - (spacing.x / columns) * (columns - 1) - (padding.left / (float)columns) - (padding.right / (float)columns);
+        float cellHeight = (parentHeight / rows) - (spacing.y / rows) * (rows - 1) - (padding.top/ (float)rows) - (padding.bottom/ (float)rows);
 
         cellSize.x = fitX ? cellWidth : cellSize.x;
         cellSize.y = fitY ? cellHeight : cellSize.y;
