@@ -1,5 +1,5 @@
-// One short test a job of shared/JOBS.md, each through the example's scene, the back end's
-// replacement and the engine stand-in, as a user would start it.
+// One short test for each thing a user does with the app, each through the example's scene, the
+// back end's replacement and the engine stand-in, as a user would start it.
 using System;
 using System.IO;
 using System.Linq;
@@ -36,7 +36,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job1_ProSignInSavesTokenAndLoadsCatalogue()
+    public void ProSignInSavesTokenAndLoadsCatalogue()
     {
         using (App app = Start())
         {
@@ -53,7 +53,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job2_SavedTokenUnlocksOnlyWhileTheServerKnowsIt()
+    public void SavedTokenUnlocksOnlyWhileTheServerKnowsIt()
     {
         string prefs = NewPrefs();
         File.WriteAllText(prefs, "{\"savedtoken\":\"from an old install\"}");
@@ -71,7 +71,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3_LogoutEndsTheSessionAndReloadsToLogin()
+    public void LogoutEndsTheSessionAndReloadsToLogin()
     {
         using (App app = SignedIn())
         {
@@ -86,7 +86,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job4_LoginManagerSignsInAndChecksItsToken()
+    public void LoginManagerSignsInAndChecksItsToken()
     {
         using (App app = Start())
         {
@@ -103,7 +103,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_PhoneCodeLoginSavesTokenAndLoadsCatalogue()
+    public void PhoneCodeLoginSavesTokenAndLoadsCatalogue()
     {
         using (App app = Start())
         {
@@ -116,7 +116,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_DemoSignUpDefaultsTo91AndTurnsWatermarkOn()
+    public void DemoSignUpDefaultsTo91AndTurnsWatermarkOn()
     {
         using (App app = Start())
         {
@@ -133,7 +133,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job7_TrialCheckAtStartLoadsDemoOrShowsTrialOver()
+    public void TrialCheckAtStartLoadsDemoOrShowsTrialOver()
     {
         using (App app = Start())
         {
@@ -147,7 +147,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job25_GridPlacesTenCellsInFourColumnsAndGrows()
+    public void GridPlacesTenCellsInFourColumnsAndGrows()
     {
         using (Start())
         {
@@ -163,14 +163,14 @@ public class JobTests
     }
 
     [Fact]
-    public void Job8_CatalogueGivesOneGradeButtonPerStandard()
+    public void CatalogueGivesOneGradeButtonPerStandard()
     {
         using (SignedIn())
             Assert.Equal("Class 6,Class 7,Class 8", Labels("StandardList"));
     }
 
     [Fact]
-    public void Job9_BrowseBuildsListsAndBackClearsThem()
+    public void BrowseBuildsListsAndBackClearsThem()
     {
         using (App app = SignedIn())
         {
@@ -186,7 +186,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_ModelOpensWithThumbnailsAndBackReleasesIt()
+    public void ModelOpensWithThumbnailsAndBackReleasesIt()
     {
         using (App app = SignedIn())
         {
@@ -201,7 +201,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job10_ModelMissingFromAddressablesKeepsTheLoadingPanel()
+    public void ModelMissingFromAddressablesKeepsTheLoadingPanel()
     {
         using (App app = SignedIn())
         {
@@ -212,7 +212,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job11_SearchFindsTopicsByTopicAndModelName()
+    public void SearchFindsTopicsByTopicAndModelName()
     {
         using (App app = SignedIn())
         {
@@ -234,7 +234,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job12_QuickOpenSpawnsTheSecondEntryAtEachLevel()
+    public void QuickOpenSpawnsTheSecondEntryAtEachLevel()
     {
         using (App app = SignedIn())
         {
@@ -244,7 +244,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job13_ModelControlsMoveScaleTurnAndTrack()
+    public void ModelControlsMoveScaleTurnAndTrack()
     {
         using (App app = SignedIn())
         {
@@ -262,7 +262,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job14_ModelSpawnKeepsOneModelAtItsPosition()
+    public void ModelSpawnKeepsOneModelAtItsPosition()
     {
         using (App app = Start())
         {
@@ -278,7 +278,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job15_ScaleManagerScalesAndTurnsItsObject()
+    public void ScaleManagerScalesAndTurnsItsObject()
     {
         using (App app = Start())
         {
@@ -289,7 +289,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job16_OneFingerDragTurnsAndPointerIsFollowed()
+    public void OneFingerDragTurnsAndPointerIsFollowed()
     {
         using (App app = Start())
         {
@@ -300,7 +300,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job17_CameraFlipsSetsBoardsAndStopsBeforeSceneLoad()
+    public void CameraFlipsSetsBoardsAndStopsBeforeSceneLoad()
     {
         using (App app = Start())
         {
@@ -318,7 +318,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job18_PickedImageIsShownCappedAndFailuresAreLogged()
+    public void PickedImageIsShownCappedAndFailuresAreLogged()
     {
         using (App app = Start())
         {
@@ -335,7 +335,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job19_RecordingStartsAndStops()
+    public void RecordingStartsAndStops()
     {
         using (App app = Start())
         {
@@ -345,7 +345,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job20_AnalyticsButtonsLogAndTrackAndEscapeQuits()
+    public void AnalyticsButtonsLogAndTrackAndEscapeQuits()
     {
         using (App app = Start())
         {
@@ -365,7 +365,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job21_SceneButtonsLoadTheirScenesAndSetOrientation()
+    public void SceneButtonsLoadTheirScenesAndSetOrientation()
     {
         using (App app = Start())
         {
@@ -384,7 +384,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job22_OnlyTheDevPasswordReloadsTheScene()
+    public void OnlyTheDevPasswordReloadsTheScene()
     {
         using (App app = Start())
         {
@@ -400,7 +400,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job23_VersionBelowCompulsoryShowsUpdatePanel()
+    public void VersionBelowCompulsoryShowsUpdatePanel()
     {
         using (Start())
             Assert.False(Shown("UpdatePanelWindows"));
@@ -414,7 +414,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job24_NewContentShowsServerTextAndWithoutServerVersionErrorShows()
+    public void NewContentShowsServerTextAndWithoutServerVersionErrorShows()
     {
         using (Start())
             Assert.Equal("New this week: Human Heart and Solar System Model", Text("NewContent"));
@@ -425,7 +425,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job25_CanvasTogglesSpinnerTurnsAndHitTestFindsUi()
+    public void CanvasTogglesSpinnerTurnsAndHitTestFindsUi()
     {
         using (App app = Start())
         {
