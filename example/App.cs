@@ -35,6 +35,9 @@ public class App : IDisposable
     void Launch(Action<App> beforeStart)
     {
         Engine.Reset();
+        // A start is a new process: the scripts' static fields (DownloadManager's dev URL, the Instance singletons) begin empty.
+        foreach (FieldInfo field in typeof(DownloadManager).Assembly.GetTypes().SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+            if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, null);
         Engine.PrefsFile = prefsFile;
         Engine.ServerBase = Server.Address;
         foreach (string scene in SceneNames) Engine.AddScene(scene, () => Build(scene));

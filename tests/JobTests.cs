@@ -395,8 +395,6 @@ public class JobTests
             app.Run("type Username teacher", "type Password blackboard42", "press SigninManager startProLogin");
             Assert.Contains("server: GET /api/models-config/curriculum/DEV -> 200", app.ServerLog);
         }
-        // Dev mode lasts as long as the app's process; the next test is a new start.
-        typeof(DownloadManager).GetField("devUrl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
     [Fact]
